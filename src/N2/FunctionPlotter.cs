@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
+using DrareLix;
 
 namespace N2
 {
@@ -16,7 +17,7 @@ namespace N2
 		/// Shared by every instance, so SetFunction on one plotter changes the function the others
 		/// evaluate.
 		/// </summary>
-		public static T5 counter = new T5();
+		public static FunctionParser counter = new FunctionParser();
 		public Point TapPoint;
 		public int Step = 400;
 		private double MinX, MaxX, MinY, MaxY;
@@ -50,7 +51,7 @@ namespace N2
 			counter.Function = function;
 			// The default range is stored before the check, so a rejected function still leaves
 			// the new range in place, but the view is not reset.
-			if(!counter.M29()) return false;
+			if(!counter.Parse()) return false;
 			ResetView();
 			return true;
 		}
@@ -88,11 +89,11 @@ namespace N2
 			double lastX, lastY;
 			bool lastXNotOk;
             lastX = MinX;
-			lastY = counter.M30(lastX);
+			lastY = counter.Calculate(lastX);
 			lastXNotOk = counter.Error;
 			for (x = MinX + dx; x <= MaxX; x += dx)
 			{
-				y = counter.M30(x);
+				y = counter.Calculate(x);
 				// The non-short-circuit operators still evaluate both sides; a point outside the Y
 				// range counts as a gap, so no segment is drawn to or from it.
 				bool notOk = counter.Error | !(y >= MinY & y <= MaxY);
@@ -121,7 +122,7 @@ namespace N2
 			Min = double.MaxValue;
             while (x <= DefaultMaxX)
 			{
-				v = counter.M30(x);
+				v = counter.Calculate(x);
 				if (!counter.Error)
 				{
 					Found = true;
@@ -149,7 +150,7 @@ namespace N2
 			double PreviosValue = 0;
 			while (x <= DefaultMaxX)
 			{
-				v = counter.M30(x);
+				v = counter.Calculate(x);
 				if (!counter.Error)
 				{
 					// A strict sign change between neighbouring valid samples marks a root; a
@@ -177,7 +178,7 @@ namespace N2
 			double SecondPrevious = 0;
 			while (x <= DefaultMaxX)
 			{
-				v = counter.M30(x);
+				v = counter.Calculate(x);
 				if (!counter.Error)
 				{
 					if (PreviosFound)
@@ -248,7 +249,7 @@ namespace N2
 			dx = (MaxX - MinX) / Step;
 			for (x = MinX; x <= MaxX; x += dx)
 			{
-				y = counter.M30(x);
+				y = counter.Calculate(x);
 				if (!counter.Error & Math.Abs(y) < Math.Abs(z))
 					z = y;
 			}
@@ -309,7 +310,7 @@ namespace N2
 			// Uses Width where ToScreenX uses Width - 1, so the X found here can differ slightly
 			// from the plotted one.
 			x = MinX + TapPoint.X * (MaxX - MinX) / Width;
-			dx = counter.M30(x);
+			dx = counter.Calculate(x);
 			if (counter.Error)
 				MessageBox.Show("Can`t count value in the point!", "Error");
 			else

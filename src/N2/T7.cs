@@ -7,6 +7,7 @@ using System.Reflection;
 using System.IO;
 using System.Text;
 using Microsoft.WindowsCE.Forms;
+using DrareLix;
 
 namespace N2
 {
@@ -23,7 +24,7 @@ namespace N2
 		InitializeComponent();
 		// The start dialog is shown modally before the main form appears and is disposed as soon
 		// as it closes.
-		T10 startDialog = new T10(this);
+		SplashForm startDialog = new SplashForm(this);
 		startDialog.ShowDialog();
 		startDialog.Dispose();
 		isMax=false;
@@ -33,8 +34,8 @@ namespace N2
 		public static char DecimalSepator=System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
 		bool Redraw=false;
 		bool Syntax=false;
-		T5 counterChecker;
-		static T9 painter = new T9();
+		FunctionParser counterChecker;
+		static FunctionPlotter painter = new FunctionPlotter();
 
 		bool isMax;
 		bool isMin;
@@ -98,48 +99,48 @@ namespace N2
 		private System.Windows.Forms.ToolBarButton toolBarButtonExit;
 		private System.Windows.Forms.TextBox textBox;
 		private System.Windows.Forms.TabPage tabPageInput;
-		private T6 drawPanel;
+		private TransparentPanel drawPanel;
 		private System.Windows.Forms.ImageList imageList;
-		private N0.T0 button_power;
-		private N0.T0 button_9;
-		private N0.T0 button_6;
-		private N0.T0 button_3;
-		private N0.T0 button_0;
-		private N0.T0 button_8;
-		private N0.T0 button_5;
-		private N0.T0 button_2;
-		private N0.T0 button_pi;
-		private N0.T0 button_e;
-		private N0.T0 button_7;
-		private N0.T0 button_4;
-		private N0.T0 button_1;
-		private N0.T0 button_div;
-		private N0.T0 button_mult;
-		private N0.T0 button_minus;
-		private N0.T0 button_plus;
-		private N0.T0 button_open;
-		private N0.T0 button_close;
-		private N0.T0 button_x;
-		private N0.T0 button_abs;
-		private N0.T0 button_backspc;
-		private N0.T0 button_clean;
-		private N0.T0 button_dot;
-		private N0.T0 button_cos;
-		private N0.T0 button_actg;
-		private N0.T0 button_atg;
-		private N0.T0 button_acos;
-		private N0.T0 button_asin;
-		private N0.T0 button_lg;
-		private N0.T0 button_ln;
-		private N0.T0 button_ctg;
-		private N0.T0 button_tg;
-		private N0.T0 button_sin;
-		private N0.T0 button_sqrt;
-		private N0.T0 button_sqr;
-		private N0.T0 button_exp;
-		private N0.T0 button_sh;
-		private N0.T0 button_th;
-		private N0.T0 button_ch;
+		private Button button_power;
+		private Button button_9;
+		private Button button_6;
+		private Button button_3;
+		private Button button_0;
+		private Button button_8;
+		private Button button_5;
+		private Button button_2;
+		private Button button_pi;
+		private Button button_e;
+		private Button button_7;
+		private Button button_4;
+		private Button button_1;
+		private Button button_div;
+		private Button button_mult;
+		private Button button_minus;
+		private Button button_plus;
+		private Button button_open;
+		private Button button_close;
+		private Button button_x;
+		private Button button_abs;
+		private Button button_backspc;
+		private Button button_clean;
+		private Button button_dot;
+		private Button button_cos;
+		private Button button_actg;
+		private Button button_atg;
+		private Button button_acos;
+		private Button button_asin;
+		private Button button_lg;
+		private Button button_ln;
+		private Button button_ctg;
+		private Button button_tg;
+		private Button button_sin;
+		private Button button_sqrt;
+		private Button button_sqr;
+		private Button button_exp;
+		private Button button_sh;
+		private Button button_th;
+		private Button button_ch;
 		private Label labelState;
 	  
 
@@ -160,49 +161,49 @@ namespace N2
 			this.labelMinX = new System.Windows.Forms.Label();
 			this.textBoxFunction = new System.Windows.Forms.TextBox();
 			this.labelFunction = new System.Windows.Forms.Label();
-			this.button_exp = new N0.T0();
-			this.button_cos = new N0.T0();
-			this.button_actg = new N0.T0();
-			this.button_atg = new N0.T0();
-			this.button_acos = new N0.T0();
-			this.button_asin = new N0.T0();
-			this.button_lg = new N0.T0();
-			this.button_ln = new N0.T0();
-			this.button_ctg = new N0.T0();
-			this.button_tg = new N0.T0();
-			this.button_sin = new N0.T0();
-			this.button_sqrt = new N0.T0();
-			this.button_sqr = new N0.T0();
+			this.button_exp = new Button();
+			this.button_cos = new Button();
+			this.button_actg = new Button();
+			this.button_atg = new Button();
+			this.button_acos = new Button();
+			this.button_asin = new Button();
+			this.button_lg = new Button();
+			this.button_ln = new Button();
+			this.button_ctg = new Button();
+			this.button_tg = new Button();
+			this.button_sin = new Button();
+			this.button_sqrt = new Button();
+			this.button_sqr = new Button();
 			this.labelState = new System.Windows.Forms.Label();
-			this.button_dot = new N0.T0();
-			this.button_clean = new N0.T0();
-			this.button_backspc = new N0.T0();
-			this.button_abs = new N0.T0();
-			this.button_open = new N0.T0();
-			this.button_close = new N0.T0();
-			this.button_x = new N0.T0();
-			this.button_div = new N0.T0();
-			this.button_mult = new N0.T0();
-			this.button_minus = new N0.T0();
-			this.button_plus = new N0.T0();
-			this.button_power = new N0.T0();
-			this.button_9 = new N0.T0();
-			this.button_6 = new N0.T0();
-			this.button_3 = new N0.T0();
-			this.button_0 = new N0.T0();
-			this.button_8 = new N0.T0();
-			this.button_5 = new N0.T0();
-			this.button_2 = new N0.T0();
-			this.button_pi = new N0.T0();
-			this.button_e = new N0.T0();
-			this.button_7 = new N0.T0();
-			this.button_4 = new N0.T0();
-			this.button_1 = new N0.T0();
-			this.button_sh = new N0.T0();
-			this.button_th = new N0.T0();
-			this.button_ch = new N0.T0();
+			this.button_dot = new Button();
+			this.button_clean = new Button();
+			this.button_backspc = new Button();
+			this.button_abs = new Button();
+			this.button_open = new Button();
+			this.button_close = new Button();
+			this.button_x = new Button();
+			this.button_div = new Button();
+			this.button_mult = new Button();
+			this.button_minus = new Button();
+			this.button_plus = new Button();
+			this.button_power = new Button();
+			this.button_9 = new Button();
+			this.button_6 = new Button();
+			this.button_3 = new Button();
+			this.button_0 = new Button();
+			this.button_8 = new Button();
+			this.button_5 = new Button();
+			this.button_2 = new Button();
+			this.button_pi = new Button();
+			this.button_e = new Button();
+			this.button_7 = new Button();
+			this.button_4 = new Button();
+			this.button_1 = new Button();
+			this.button_sh = new Button();
+			this.button_th = new Button();
+			this.button_ch = new Button();
 			this.tabPageGraph = new System.Windows.Forms.TabPage();
-			this.drawPanel = new N2.T6();
+			this.drawPanel = new TransparentPanel();
 			this.tabPageInfo = new System.Windows.Forms.TabPage();
 			this.textBox = new System.Windows.Forms.TextBox();
 			this.inputPanel = new Microsoft.WindowsCE.Forms.InputPanel();
@@ -778,6 +779,7 @@ namespace N2
 			this.toolBar.Buttons.Add(this.toolBarButtonHelp);
 			this.toolBar.Buttons.Add(this.toolBarButtonExit);
 			this.toolBar.ImageList=imageList;
+			this.toolBar.Dock=DockStyle.Bottom;
 			this.toolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBar_ButtonClick);
 			//
 			// toolBarButtonLeft
@@ -861,6 +863,9 @@ namespace N2
 			// rebuilt here with the current separator.
 			textBoxMinX.Text="-1"+DecimalSepator+"00";
 			textBoxMaxX.Text="1"+DecimalSepator+"00";
+			// Here the toolbar takes its height from the client area, so the form grows by it; sizing
+			// the form runs Plotter_Resize, as on the handheld.
+			this.ClientSize=new Size(240, 268+toolBar.Height);
 		}
 
 		private void Plotter_Resize(object sender, System.EventArgs e)
@@ -878,12 +883,12 @@ namespace N2
 				// With the on-screen keyboard up, the tabs shrink by its height while the graph
 				// panel grows by the same amount, so the plot keeps its full drawing area under
 				// the keyboard.
-				tabControl.Height=this.Height-inputPanel.Bounds.Height;
+				tabControl.Height=this.ClientSize.Height-toolBar.Height-inputPanel.Bounds.Height;
 				drawPanel.Height=tabPageGraph.Height+inputPanel.Bounds.Height;
 			}
 			else
 			{
-				tabControl.Height = this.Height;
+				tabControl.Height = this.ClientSize.Height-toolBar.Height;
 				drawPanel.Height=tabPageGraph.Height;
 			}
 			
@@ -898,11 +903,11 @@ namespace N2
 		{
 			if(inputPanel.Enabled==true)
 			{
-				tabControl.Height=this.Height-inputPanel.Bounds.Height;
+				tabControl.Height=this.ClientSize.Height-toolBar.Height-inputPanel.Bounds.Height;
 			}
 			else
 			{
-				tabControl.Height = this.Height;
+				tabControl.Height = this.ClientSize.Height-toolBar.Height;
 			}
 			textBox.Height=tabPageInfo.Height;
 		}
@@ -969,7 +974,7 @@ namespace N2
 				// The formula is upper-cased before parsing, so the parser sees "SQR(X)" for the
 				// default "sqr(x)"; the live check in textBoxFunction_TextChanged does the same,
 				// so both agree on case.
-				Syntax=painter.M63(textBoxFunction.Text.ToUpper(),Convert.ToDouble(textBoxMinX.Text),Convert.ToDouble(textBoxMaxX.Text));
+				Syntax=painter.SetFunction(textBoxFunction.Text.ToUpper(),Convert.ToDouble(textBoxMinX.Text),Convert.ToDouble(textBoxMaxX.Text));
 				if(Syntax)
 				{
 					Redraw=true;
@@ -1019,11 +1024,11 @@ namespace N2
 					MessageBox.Show("MinX should be less than MaxX!","Error");
 					return;
 				}
-				Syntax=painter.M63(textBoxFunction.Text.ToUpper(),Convert.ToDouble(textBoxMinX.Text),Convert.ToDouble(textBoxMaxX.Text));
+				Syntax=painter.SetFunction(textBoxFunction.Text.ToUpper(),Convert.ToDouble(textBoxMinX.Text),Convert.ToDouble(textBoxMaxX.Text));
 				if(Syntax)
 				{
 					StringBuilder str = new StringBuilder();
-					painter.M66(str);
+					painter.Analyze(str);
 					textBox.Text=str.ToString();
 				}
 				else
@@ -1039,8 +1044,8 @@ namespace N2
 			// Painting is skipped until a successful parse on the Graph tab sets both flags; the
 			// bitmap is redrawn in full on every paint and then copied to the panel in one call.
 			if (Syntax==false || Redraw==false) return;
-			painter.M64(System.Drawing.Graphics.FromImage(bitmap));
-			painter.M65(System.Drawing.Graphics.FromImage(bitmap));
+			painter.DrawGrid(System.Drawing.Graphics.FromImage(bitmap));
+			painter.DrawFunction(System.Drawing.Graphics.FromImage(bitmap));
 			e.Graphics.DrawImage(bitmap,0,0);
 		}
 
@@ -1056,11 +1061,11 @@ namespace N2
 
 		private void drawPanel_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			if(Redraw==false) return;
+			if(Redraw==false || e.Button==MouseButtons.None) return;
 			timer.Enabled=false;
 			// Any move, however small, counts as a drag, so a shaky press may pan instead of
 			// opening the menu.
-			painter.M70(e.X,e.Y);
+			painter.MoveTo(e.X,e.Y);
 			drawPanel.Invalidate();
 		}
 
@@ -1082,19 +1087,19 @@ namespace N2
 
 		private void menuItemZoonIn_Click(object sender, System.EventArgs e)
 		{
-			painter.M67();
+			painter.ZoomIn();
 			drawPanel.Invalidate();
 		}
 
 		private void menuItemZoomOut_Click(object sender, System.EventArgs e)
 		{
-			painter.M68();
+			painter.ZoomOut();
 			drawPanel.Invalidate();
 		}
 
 		private void menuItemDefaultResolution_Click(object sender, System.EventArgs e)
 		{
-			painter.M69();
+			painter.ResetView();
 			drawPanel.Invalidate();
 		}
 
@@ -1102,25 +1107,25 @@ namespace N2
 		{
 			if(e.Button==toolBarButtonLeft)
 			{
-				painter.M71();
+				painter.ShiftLeft();
 				drawPanel.Invalidate();
 				return;
 			}
 			if(e.Button==toolBarButtonRight)
 			{
-				painter.M72();
+				painter.ShiftRight();
 				drawPanel.Invalidate();
 				return;
 			}
 			if(e.Button==toolBarButtonUp)
 			{
-				painter.M73();
+				painter.ShiftUp();
 				drawPanel.Invalidate();
 				return;
 			}
 			if(e.Button==toolBarButtonDown)
 			{
-				painter.M74();
+				painter.ShiftDown();
 				drawPanel.Invalidate();
 				return;
 			}
@@ -1130,7 +1135,7 @@ namespace N2
 				// e.g. (120, 122) for a 240 x 244 panel.
 				painter.TapPoint.X=drawPanel.Width/2;
 				painter.TapPoint.Y=drawPanel.Height/2;
-				painter.M67();
+				painter.ZoomIn();
 				drawPanel.Invalidate();
 				return;
 			}
@@ -1138,13 +1143,13 @@ namespace N2
 			{
 				painter.TapPoint.X=drawPanel.Width/2;
 				painter.TapPoint.Y=drawPanel.Height/2;
-				painter.M68();
+				painter.ZoomOut();
 				drawPanel.Invalidate();
 				return;
 			}
 			if(e.Button==toolBarButtonZoomDefault)
 			{
-				painter.M69();
+				painter.ResetView();
 				drawPanel.Invalidate();
 				return;
 			}
@@ -1161,7 +1166,7 @@ namespace N2
                     // The help page is copied into the Windows folder, where peghelp.exe looks for
                     // it; it is copied again only when the creation times differ, so an unchanged
                     // copy is not rewritten on every click.
-                    if (System.IO.File.Exists("Windows\\lphelp.htm"))
+                    if (System.IO.File.Exists(Path.Combine("Windows", "lphelp.htm")))
                     {
                         if (!System.IO.File.GetCreationTime("Windows\\lphelp.htm").Equals(
                             System.IO.File.GetCreationTime(str.ToString()))) System.IO.File.Copy(str.ToString(), "Windows\\lphelp.htm", true);
@@ -1187,7 +1192,7 @@ namespace N2
 
 		private void menuItemGetValue_Click(object sender, System.EventArgs e)
 		{
-			painter.M75();
+			painter.ShowValueAtTapPoint();
 		}
 
 		private void button_pi_Click(object sender, System.EventArgs e)
@@ -1293,11 +1298,11 @@ namespace N2
 		{
 			// The check runs on every keystroke; any exception from it is shown as an error mark,
 			// the same as a failed check.
-			counterChecker = new T5();
+			counterChecker = new FunctionParser();
 			counterChecker.Function=textBoxFunction.Text.ToUpper();
 			try
 			{
-				if(counterChecker.M29()==false)
+				if(counterChecker.Parse()==false)
 				{
 					labelState.Text="X";
 					labelState.ForeColor=Color.Red;
@@ -1346,8 +1351,8 @@ namespace N2
 			// The key text is inserted at the caret, e.g. "sin(" into "x" at 0 gives "sin(x", and
 			// the caret moves past the inserted text.
 			TB.Text=TB.Text.Substring(0,TB.SelectionStart)+
-				((N0.T0)sender).Text+TB.Text.Substring(TB.SelectionStart,TB.Text.Length-TB.SelectionStart);
-			TB.SelectionStart=position+((N0.T0)sender).Text.Length;
+				((Button)sender).Text+TB.Text.Substring(TB.SelectionStart,TB.Text.Length-TB.SelectionStart);
+			TB.SelectionStart=position+((Button)sender).Text.Length;
 
 			TB=null;
 		}
