@@ -21,13 +21,20 @@ namespace Plotter.Tests
             return "F( " + Number(x) + " ) = " + Number(y);
         }
 
+        /// <summary>The graph as it stands on the screen.</summary>
+        static Bitmap Picture(Control panel)
+        {
+            Bitmap bitmap = new Bitmap(panel.Width, panel.Height);
+            panel.DrawToBitmap(bitmap, new Rectangle(0, 0, panel.Width, panel.Height));
+            return bitmap;
+        }
+
         /// <summary>The first row from the top where the curve crosses the given column.</summary>
         static int CurveRow(User user, int x)
         {
             Control panel = user.Get<Control>("drawPanel");
-            using (Bitmap bitmap = new Bitmap(panel.Width, panel.Height))
+            using (Bitmap bitmap = Picture(panel))
             {
-                panel.DrawToBitmap(bitmap, new Rectangle(0, 0, panel.Width, panel.Height));
                 return Enumerable.Range(0, panel.Height).FirstOrDefault(y => bitmap.GetPixel(x, y).ToArgb() == Color.Red.ToArgb());
             }
         }
@@ -223,9 +230,8 @@ namespace Plotter.Tests
                 Assert.Equal(panel.Width, BitConverter.ToInt32(file, 18));
                 Assert.Equal(panel.Height, BitConverter.ToInt32(file, 22));
                 int stride = (panel.Width * 2 + 3) / 4 * 4;
-                using (Bitmap screen = new Bitmap(panel.Width, panel.Height))
+                using (Bitmap screen = Picture(panel))
                 {
-                    panel.DrawToBitmap(screen, new Rectangle(0, 0, panel.Width, panel.Height));
                     for (int y = 0; y < panel.Height; y++)
                         for (int x = 0; x < panel.Width; x++)
                         {
