@@ -16,9 +16,13 @@ namespace Plotter.Tests
             return value.ToString("F");
         }
 
-        static string Value(double x, double y)
+        /// <summary>Checks a "F( x ) = y" message to within a few pixels, since the panel's width
+        /// need not split into whole quarters.</summary>
+        static void AssertValue(double x, double y, string message)
         {
-            return "F( " + Number(x) + " ) = " + Number(y);
+            string[] parts = message.Split('(', ')', '=');
+            Assert.InRange(double.Parse(parts[1]), x - 0.05, x + 0.05);
+            Assert.InRange(double.Parse(parts[3]), y - 0.05, y + 0.05);
         }
 
         /// <summary>The graph as it stands on the screen.</summary>
@@ -50,6 +54,8 @@ namespace Plotter.Tests
                 // The toolbar covers neither the tab headers nor the tab pages.
                 Rectangle tabs = user.Get<TabControl>("tabControl").Bounds;
                 Assert.False(tabs.IntersectsWith(user.Get<ToolBar>("toolBar").Bounds));
+                // The graph panel lies whole within its tab page.
+                Assert.True(user.Get<TabPage>("tabPageGraph").ClientRectangle.Contains(user.Get<Control>("drawPanel").Bounds));
             });
         }
 
@@ -141,16 +147,16 @@ namespace Plotter.Tests
                 user.Hold(x, y, "menuItemDefaultResolution");
                 // The view is [-1; 1] wide, so a quarter shift moves it by 0.5.
                 user.Tool("toolBarButtonLeft");
-                Assert.Equal(Value(0, 0), user.ValueAt(panel.Width * 3 / 4, y));
+                AssertValue(0, 0, user.ValueAt(panel.Width * 3 / 4, y));
                 user.Tool("toolBarButtonRight");
                 user.Tool("toolBarButtonRight");
-                Assert.Equal(Value(0, 0), user.ValueAt(panel.Width / 4, y));
+                AssertValue(0, 0, user.ValueAt(panel.Width / 4, y));
                 user.Tool("toolBarButtonLeft");
                 int row = CurveRow(user, panel.Width / 2);
                 user.Tool("toolBarButtonUp");
                 Assert.InRange(CurveRow(user, panel.Width / 2) - row, panel.Height / 4 - 2, panel.Height / 4 + 2);
                 user.Tool("toolBarButtonDown");
-                Assert.Equal(row, CurveRow(user, panel.Width / 2));
+                Assert.InRange(CurveRow(user, panel.Width / 2), row - 1, row + 1);
             });
         }
 
@@ -163,19 +169,19 @@ namespace Plotter.Tests
                 Control panel = user.Get<Control>("drawPanel");
                 int quarter = panel.Width * 3 / 4, y = panel.Height / 2;
                 user.Hold(quarter, y, "menuItemZoonIn");
-                Assert.Equal(Value(0.5, 0.25), user.ValueAt(panel.Width / 2, y));
-                Assert.Equal(Value(0.75, 0.5625), user.ValueAt(quarter, y));
+                AssertValue(0.5, 0.25, user.ValueAt(panel.Width / 2, y));
+                AssertValue(0.75, 0.5625, user.ValueAt(quarter, y));
                 user.Hold(panel.Width / 2, y, "menuItemZoomOut");
-                Assert.Equal(Value(1, 1), user.ValueAt(quarter, y));
+                AssertValue(1, 1, user.ValueAt(quarter, y));
                 user.Hold(quarter, y, "menuItemDefaultResolution");
-                Assert.Equal(Value(0.5, 0.25), user.ValueAt(quarter, y));
+                AssertValue(0.5, 0.25, user.ValueAt(quarter, y));
                 user.Tool("toolBarButtonZoomIn");
-                Assert.Equal(Value(0.25, 0.0625), user.ValueAt(quarter, y));
+                AssertValue(0.25, 0.0625, user.ValueAt(quarter, y));
                 user.Tool("toolBarButtonZoomOut");
                 user.Tool("toolBarButtonZoomOut");
-                Assert.Equal(Value(1, 1), user.ValueAt(quarter, y));
+                AssertValue(1, 1, user.ValueAt(quarter, y));
                 user.Tool("toolBarButtonZoomDefault");
-                Assert.Equal(Value(0.5, 0.25), user.ValueAt(quarter, y));
+                AssertValue(0.5, 0.25, user.ValueAt(quarter, y));
             });
         }
 
@@ -186,7 +192,7 @@ namespace Plotter.Tests
             {
                 user.Tab(1);
                 Control panel = user.Get<Control>("drawPanel");
-                Assert.Equal(Value(0.5, 0.25), user.ValueAt(panel.Width * 3 / 4, 10));
+                AssertValue(0.5, 0.25, user.ValueAt(panel.Width * 3 / 4, 10));
             });
         }
 

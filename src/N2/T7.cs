@@ -875,9 +875,9 @@ namespace N2
 			if(bitmap!=null)
 				bitmap.Dispose();
 			
-			tabControl.Width = this.Width;
-			drawPanel.Width=tabControl.Width;
-			textBox.Width=tabControl.Width;
+			tabControl.Width = this.ClientSize.Width;
+			drawPanel.Width=tabPageGraph.Width;
+			textBox.Width=tabPageInfo.Width;
 			if(inputPanel.Enabled==true)
 			{
 				// With the on-screen keyboard up, the tabs shrink by its height while the graph
