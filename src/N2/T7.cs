@@ -865,7 +865,7 @@ namespace N2
 			textBoxMaxX.Text="1"+DecimalSepator+"00";
 			// Here the toolbar takes its height from the client area, so the form grows by it; sizing
 			// the form runs Plotter_Resize, as on the handheld.
-			this.ClientSize=new Size(240, 268+toolBar.Height);
+			this.ClientSize=new Size(this.ClientSize.Width, this.ClientSize.Height+toolBar.Height);
 		}
 
 		private void Plotter_Resize(object sender, System.EventArgs e)
