@@ -1,8 +1,9 @@
 /* Stand-in for the handheld's system library coredll.dll: only CreateProcess, which T7 calls
-   to open the help page in the handheld's help viewer. There is no such viewer here, so it
-   reports the program and command line it was asked to start on standard output and returns
-   success. Strings come as UTF-16, as CharSet.Unicode marshals them; what is not ASCII shows
-   as '?'. */
+   to open the help page in the handheld's help viewer, and CloseHandle, which it calls on the
+   handles that come back. There is no such viewer here, so CreateProcess reports the program
+   and command line it was asked to start on standard output, returns success and hands out no
+   handles; CloseHandle has nothing to release and fails as for a null handle. Strings come as
+   UTF-16, as CharSet.Unicode marshals them; what is not ASCII shows as '?'. */
 #include <stdint.h>
 #include <stdio.h>
 
@@ -22,4 +23,9 @@ int CreateProcess(const uint16_t *image_name, const uint16_t *cmd_line, void *pr
     putchar('\n');
     fflush(stdout);
     return 1;
+}
+
+int CloseHandle(void *handle)
+{
+    return 0;
 }

@@ -59,7 +59,7 @@ namespace Plotter.Tests
         public void ParseRejectsMalformedFormulas()
         {
             string dot = T7.DecimalSepator.ToString();
-            foreach (string function in new[] { "", "2X", "SIN(", "X)", "1+", "*X", "(1)(2)", "sin(x)", "X#2", "1" + dot, "1" + dot + "2" + dot + "3", "FOO(X)" })
+            foreach (string function in new[] { "", "2X", "SIN(", "X)", "1+", "*X", "+", "(1)(2)", "sin(x)", "X#2", "1" + dot, "1" + dot + "2" + dot + "3", "FOO(X)" })
             {
                 FunctionParser parser = new FunctionParser();
                 parser.Function = function;

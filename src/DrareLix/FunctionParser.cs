@@ -244,14 +244,14 @@ namespace DrareLix
                 if ((((int )(PolizTypeList[a])) == 1 | ((int )(PolizTypeList[a])) == 3))
                     stack.Push("X");
                 else if (((int )(PolizTypeList[a])) == 0 && (((string )PolizList[a]).Equals("&")) != true)
-                    if (stack.Count == 1)
+                    if (stack.Count < 2)
                         return false;
                     else
                         stack.Pop();
             }
             // More than one leftover operand means two values with no operator between them, e.g.
-            // "(1)(2)".
-            if (stack.Count > 1)
+            // "(1)(2)"; none means the formula yields no value, e.g. "()".
+            if (stack.Count != 1)
                 return false;
             return true;
         }
@@ -407,7 +407,7 @@ namespace DrareLix
                         stack.Push(d);
                     }
                 }
-                if (stack.Count == 1) {
+                if (stack.Count < 2) {
                     return ((double )stack.Pop());
                 }
                 else {

@@ -90,7 +90,7 @@ namespace N2
 			bool lastXNotOk;
             lastX = MinX;
 			lastY = counter.Calculate(lastX);
-			lastXNotOk = counter.Error;
+			lastXNotOk = counter.Error | !(lastY >= MinY & lastY <= MaxY);
 			for (x = MinX + dx; x <= MaxX; x += dx)
 			{
 				y = counter.Calculate(x);

@@ -63,6 +63,8 @@ namespace N2
             char[] CurDir,
 			IntPtr StartInfo,
 			ref PROCESS_INFORMATION procInfo);
+		[DllImport("coredll.dll", EntryPoint="CloseHandle", SetLastError=true)]
+		public static extern int CloseHandle(IntPtr Handle);
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );
@@ -1044,8 +1046,8 @@ namespace N2
 			// Painting is skipped until a successful parse on the Graph tab sets both flags; the
 			// bitmap is redrawn in full on every paint and then copied to the panel in one call.
 			if (Syntax==false || Redraw==false) return;
-			painter.DrawGrid(System.Drawing.Graphics.FromImage(bitmap));
-			painter.DrawFunction(System.Drawing.Graphics.FromImage(bitmap));
+			using (System.Drawing.Graphics canvas = System.Drawing.Graphics.FromImage(bitmap)) painter.DrawGrid(canvas);
+			using (System.Drawing.Graphics canvas = System.Drawing.Graphics.FromImage(bitmap)) painter.DrawFunction(canvas);
 			e.Graphics.DrawImage(bitmap,0,0);
 		}
 
@@ -1174,9 +1176,11 @@ namespace N2
                     else
                         System.IO.File.Copy(str.ToString(), "Windows\\lphelp.htm");
                     PROCESS_INFORMATION pro = new PROCESS_INFORMATION();
-                    // The return value and the handles placed in pro are not used; a launch
-                    // failure gives no message, and only file errors reach the catch below.
+                    // The return value is not used and the handles placed in pro are closed at once;
+                    // a launch failure gives no message, and only file errors reach the catch below.
                     CreateProcess("peghelp.exe", "lphelp.htm#Main_Contents", IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, IntPtr.Zero, ref pro);
+                    CloseHandle(pro.hThread);
+                    CloseHandle(pro.hProcess);
                 }
                 catch (Exception er)
                 {
