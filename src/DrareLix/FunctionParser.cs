@@ -407,7 +407,7 @@ namespace DrareLix
                         stack.Push(d);
                     }
                 }
-                if (stack.Count < 2) {
+                if (stack.Count == 1) {
                     return ((double )stack.Pop());
                 }
                 else {
