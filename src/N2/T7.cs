@@ -1046,8 +1046,11 @@ namespace N2
 			// Painting is skipped until a successful parse on the Graph tab sets both flags; the
 			// bitmap is redrawn in full on every paint and then copied to the panel in one call.
 			if (Syntax==false || Redraw==false) return;
-			using (System.Drawing.Graphics canvas = System.Drawing.Graphics.FromImage(bitmap)) painter.DrawGrid(canvas);
-			using (System.Drawing.Graphics canvas = System.Drawing.Graphics.FromImage(bitmap)) painter.DrawFunction(canvas);
+			using (System.Drawing.Graphics canvas = System.Drawing.Graphics.FromImage(bitmap))
+			{
+				painter.DrawGrid(canvas);
+				painter.DrawFunction(canvas);
+			}
 			e.Graphics.DrawImage(bitmap,0,0);
 		}
 
