@@ -1,5 +1,5 @@
 // Stand-in for the handheld's on-screen keyboard (Microsoft.WindowsCE.Forms.InputPanel),
-// which no registry serves: it has only what T7 calls. There is no keyboard here, so its
+// which no registry serves: it has only what Plotter calls. There is no keyboard here, so its
 // bounds are empty.
 using System;
 using System.Drawing;

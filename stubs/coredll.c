@@ -1,4 +1,4 @@
-/* Stand-in for the handheld's system library coredll.dll: only CreateProcess, which T7 calls
+/* Stand-in for the handheld's system library coredll.dll: only CreateProcess, which Plotter calls
    to open the help page in the handheld's help viewer, and CloseHandle, which it calls on the
    handles that come back. There is no such viewer here, so CreateProcess reports the program
    and command line it was asked to start on standard output, returns success and hands out no

@@ -24,7 +24,7 @@ namespace Plotter.Tests
             Assert.Equal(9, Value("(1+2)*3", 0));
             Assert.Equal(3, Value("8-3-2", 0));
             Assert.Equal(2, Value("8/2/2", 0));
-            Assert.Equal(3, Value("1" + T7.DecimalSepator + "5*X", 2));
+            Assert.Equal(3, Value("1" + N2.Plotter.DecimalSepator + "5*X", 2));
         }
 
         [Fact]
@@ -58,7 +58,7 @@ namespace Plotter.Tests
         [Fact]
         public void ParseRejectsMalformedFormulas()
         {
-            string dot = T7.DecimalSepator.ToString();
+            string dot = N2.Plotter.DecimalSepator.ToString();
             foreach (string function in new[] { "", "2X", "SIN(", "X)", "1+", "*X", "+", "(1)(2)", "sin(x)", "X#2", "1" + dot, "1" + dot + "2" + dot + "3", "FOO(X)" })
             {
                 FunctionParser parser = new FunctionParser();

@@ -12,7 +12,7 @@ using N2;
 namespace Plotter.Tests
 {
     /// <summary>
-    /// Plays the user: starts T7 on a thread of its own, presses Start on the splash when it is
+    /// Plays the user: starts the main form on a thread of its own, presses Start on the splash when it is
     /// enabled, reads and closes message boxes, and answers the save dialog with FileName.
     /// </summary>
     class User
@@ -20,7 +20,7 @@ namespace Plotter.Tests
         public readonly List<string> Messages = new List<string>();
         public int SplashProgress = -1;
         public string FileName;
-        public T7 Form;
+        public N2.Plotter Form;
         bool menuOpen, menuShown;
 
         public static void Run(Action<User> job)
@@ -34,7 +34,7 @@ namespace Plotter.Tests
                 timer.Start();
                 try
                 {
-                    user.Form = new T7();
+                    user.Form = new N2.Plotter();
                     user.Get<ContextMenu>("contextMenu").Popup += (s, e) => user.menuOpen = true;
                     job(user);
                 }

@@ -16,7 +16,7 @@ namespace DrareLix
         public string Function;
         public bool Error;
 
-        private char DecimalSepator = T7.DecimalSepator;
+        private char DecimalSepator = Plotter.DecimalSepator;
 
         private int GetSymbolType(char chr) {
             if ((("+-*/^()&").IndexOf(chr)) > -1)

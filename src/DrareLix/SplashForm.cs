@@ -15,9 +15,9 @@ namespace DrareLix
 		private MainMenu mainMenu;
 		private MenuItem menuItemStart;
 
-        private T7 mainForm;
+        private Plotter mainForm;
 
-		public SplashForm(T7 Parent)
+		public SplashForm(Plotter Parent)
 		{
             
             InitializeComponent();

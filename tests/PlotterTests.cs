@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Plotter.Tests
 {
-    public class T7Tests
+    public class PlotterTests
     {
         static string Number(double value)
         {
@@ -80,7 +80,7 @@ namespace Plotter.Tests
         {
             User.Run(user =>
             {
-                string dot = T7.DecimalSepator.ToString();
+                string dot = N2.Plotter.DecimalSepator.ToString();
                 TextBox function = user.Get<TextBox>("textBoxFunction");
                 TextBox min = user.Get<TextBox>("textBoxMinX");
                 Func<string, Button> key = name => user.Get<Button>("button_" + name);

@@ -14,9 +14,9 @@ namespace N2
 	/// <summary>
 	/// Summary description for Plotter.
 	/// </summary>
-	public class T7 : Form
+	public class Plotter : Form
 	{
-		public T7()
+		public Plotter()
 		{
 		//
 		// Required for Windows Form Designer support
@@ -148,7 +148,7 @@ namespace N2
 
 		private void InitializeComponent()
 		{
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(T7));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Plotter));
 			this.contextMenu = new System.Windows.Forms.ContextMenu();
 			this.menuItemZoonIn = new System.Windows.Forms.MenuItem();
 			this.menuItemZoomOut = new System.Windows.Forms.MenuItem();
@@ -855,7 +855,7 @@ namespace N2
 
 		static void Main() 
 		{
-			Application.Run(new T7());
+			Application.Run(new Plotter());
 		}
 		MenuItem menuItemSaveToBitmap;
 
