@@ -1375,7 +1375,7 @@ namespace N2
                 
 				// The plot is saved from the panel at 16 bits per pixel using the panel's current
 				// size, so the saved image matches what is on screen.
-				N1.T1.M3(this.drawPanel,SDM.FileName,16,this.drawPanel.Width,this.drawPanel.Height);
+				N1.BitmapFile.Save(this.drawPanel,SDM.FileName,16,this.drawPanel.Width,this.drawPanel.Height);
 				Cursor.Current=Cursors.Default;
 			}
 		}

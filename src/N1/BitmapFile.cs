@@ -7,14 +7,14 @@ namespace N1
 	/// <summary>
 	/// Saves the picture of a control as a Windows BMP file.
 	/// </summary>
-	public class T1
+	public class BitmapFile
 	{
 		/// <summary>
 		/// Writes the control, drawn at width x height, as an uncompressed bottom-up BMP of the
 		/// given bits per pixel: 16 gives 5 bits each of red, green and blue, 24 and 32 give one
 		/// byte each of blue, green, red (and alpha).
 		/// </summary>
-		public static void M3(Control control, string fileName, int bits, int width, int height)
+		public static void Save(Control control, string fileName, int bits, int width, int height)
 		{
 			int stride = (width * bits + 31) / 32 * 4;
 			using (Bitmap picture = new Bitmap(width, height))
