@@ -17,12 +17,12 @@ namespace N2
 		/// Shared by every instance, so SetFunction on one plotter changes the function the others
 		/// evaluate.
 		/// </summary>
-		public static FunctionParser counter = new FunctionParser();
+		public static FunctionParser parser = new FunctionParser();
 		public Point TapPoint;
 		public int Step = 400;
 		private double MinX, MaxX, MinY, MaxY;
 		private double DefaultMinX, DefaultMaxX;
-		private double ChordCenterX, ChordCenterY, ChordStep;
+		private double GridCenterX, GridCenterY, GridStep;
 		public int Width, Height;
 		private double Zoom = 2, Shift = 4;
 		private static Font BoldFont = new Font("Tahoma", 8, FontStyle.Bold);
@@ -48,10 +48,10 @@ namespace N2
 		{
 			DefaultMinX = min;
 			DefaultMaxX = max;
-			counter.Function = function;
+			parser.Function = function;
 			// The default range is stored before the check, so a rejected function still leaves
 			// the new range in place, but the view is not reset.
-			if(!counter.Parse()) return false;
+			if(!parser.Parse()) return false;
 			ResetView();
 			return true;
 		}
@@ -59,26 +59,26 @@ namespace N2
 		public void DrawGrid(Graphics canvas)
 		{
 			double x, y;
-			double ChordStartX = ChordCenterX;
-			double ChordStartY = ChordCenterY;
-			// Moves the grid origin to the first multiple of ChordStep from the chord center at or
+			double GridStartX = GridCenterX;
+			double GridStartY = GridCenterY;
+			// Moves the grid origin to the first multiple of GridStep from the grid center at or
 			// after MinX. Example: center 0, step 2, MinX -5 gives 0 - 2*floor(5/2) = -4.
-			if (ChordCenterX < MinX)
-				ChordStartX += ChordStep * Math.Ceiling((MinX - ChordCenterX) / ChordStep);
+			if (GridCenterX < MinX)
+				GridStartX += GridStep * Math.Ceiling((MinX - GridCenterX) / GridStep);
 			else
-				ChordStartX -= ChordStep * Math.Floor((ChordCenterX - MinX) / ChordStep);
-			if (ChordCenterY < MinY)
-				ChordStartY += ChordStep * Math.Ceiling((MinY - ChordCenterY) / ChordStep);
+				GridStartX -= GridStep * Math.Floor((GridCenterX - MinX) / GridStep);
+			if (GridCenterY < MinY)
+				GridStartY += GridStep * Math.Ceiling((MinY - GridCenterY) / GridStep);
 			else
-				ChordStartY -= ChordStep * Math.Floor((ChordCenterY - MinY) / ChordStep);
+				GridStartY -= GridStep * Math.Floor((GridCenterY - MinY) / GridStep);
 			canvas.Clear(Color.White);
-			for(x = ChordStartX; x <= MaxX; x += ChordStep)
+			for(x = GridStartX; x <= MaxX; x += GridStep)
 				canvas.DrawLine(GrayPen, ToScreenX(x), 0, ToScreenX(x), Height - 1);
-			for(y = ChordStartY; y <= MaxY; y += ChordStep)
+			for(y = GridStartY; y <= MaxY; y += GridStep)
 				canvas.DrawLine(GrayPen, 0, ToScreenY(y), Width - 1, ToScreenY(y));
-			for(x = ChordStartX; x <= MaxX; x += ChordStep)
+			for(x = GridStartX; x <= MaxX; x += GridStep)
 				canvas.DrawString(x.ToString("F"), BoldFont, DefaultSolidBrush, ToScreenX(x) + 2, Height - 12);
-			for(y = ChordStartY; y <= MaxY; y += ChordStep)
+			for(y = GridStartY; y <= MaxY; y += GridStep)
 				canvas.DrawString(y.ToString("F"), BoldFont, DefaultSolidBrush, 0, ToScreenY(y) - 12);
 		}
 
@@ -89,14 +89,14 @@ namespace N2
 			double lastX, lastY;
 			bool lastXNotOk;
             lastX = MinX;
-			lastY = counter.Calculate(lastX);
-			lastXNotOk = counter.Error | !(lastY >= MinY & lastY <= MaxY);
+			lastY = parser.Calculate(lastX);
+			lastXNotOk = parser.Error | !(lastY >= MinY & lastY <= MaxY);
 			for (x = MinX + dx; x <= MaxX; x += dx)
 			{
-				y = counter.Calculate(x);
+				y = parser.Calculate(x);
 				// The non-short-circuit operators still evaluate both sides; a point outside the Y
 				// range counts as a gap, so no segment is drawn to or from it.
-				bool notOk = counter.Error | !(y >= MinY & y <= MaxY);
+				bool notOk = parser.Error | !(y >= MinY & y <= MaxY);
 				if (!notOk & !lastXNotOk)
 					canvas.DrawLine(RedPen, ToScreenX(lastX), ToScreenY(lastY), ToScreenX(x), ToScreenY(y));
 				lastX = x;
@@ -108,7 +108,7 @@ namespace N2
 		public void Analyze(StringBuilder	Items)
 		{
 			Items.Remove(0, Items.Length);
-			Items.Append("Analyze of function: " + counter.Function + "\r\n");
+			Items.Append("Analyze of function: " + parser.Function + "\r\n");
 			Items.Append("On set [ " + DefaultMinX + " ; " + DefaultMaxX + " ]\r\n");
 			Items.Append("\r\n");
 			Items.Append("Minimal and maximal value:\r\n");
@@ -122,8 +122,8 @@ namespace N2
 			Min = double.MaxValue;
             while (x <= DefaultMaxX)
 			{
-				v = counter.Calculate(x);
-				if (!counter.Error)
+				v = parser.Calculate(x);
+				if (!parser.Error)
 				{
 					Found = true;
 					if (v < Min)
@@ -150,8 +150,8 @@ namespace N2
 			double PreviosValue = 0;
 			while (x <= DefaultMaxX)
 			{
-				v = counter.Calculate(x);
-				if (!counter.Error)
+				v = parser.Calculate(x);
+				if (!parser.Error)
 				{
 					// A strict sign change between neighbouring valid samples marks a root; a
 					// sample that is exactly zero yields no interval on either side.
@@ -161,7 +161,7 @@ namespace N2
 						Found = true;
 					}
 				}
-				PreviosFound = !counter.Error;
+				PreviosFound = !parser.Error;
 				PreviosValue = v;
 				x += dx;
 			}
@@ -178,8 +178,8 @@ namespace N2
 			double SecondPrevious = 0;
 			while (x <= DefaultMaxX)
 			{
-				v = counter.Calculate(x);
-				if (!counter.Error)
+				v = parser.Calculate(x);
+				if (!parser.Error)
 				{
 					if (PreviosFound)
 					{
@@ -204,7 +204,7 @@ namespace N2
 				// DoubleFound lags PreviosFound by one step, so all three samples must be valid
 				// before a comparison runs.
 				DoubleFound = PreviosFound;
-				PreviosFound = !counter.Error;
+				PreviosFound = !parser.Error;
 				DoublePrevious = SecondPrevious;
 				SecondPrevious = v;
 				x += dx;
@@ -224,7 +224,7 @@ namespace N2
 			MinX = MinX + TapPoint.X * 2 * dX / Width - dX / Zoom;
 			MinY = MinY + (Height - TapPoint.Y) * 2 * dY / Height - dY / Zoom;
 			// The grid spacing scales with the view, so the number of lines stays about the same.
-			ChordStep /= Zoom;
+			GridStep /= Zoom;
 		}
 
 		public void ZoomOut()
@@ -236,7 +236,7 @@ namespace N2
 			MaxY = MinY + (Height - TapPoint.Y) * 2 * dY / Height + dY * Zoom;
 			MinX = MinX + TapPoint.X * 2 * dX / Width - dX * Zoom;
 			MinY = MinY + (Height - TapPoint.Y) * 2 * dY / Height - dY * Zoom;
-			ChordStep *= Zoom;
+			GridStep *= Zoom;
 		}
 
 		public void ResetView()
@@ -249,17 +249,17 @@ namespace N2
 			dx = (MaxX - MinX) / Step;
 			for (x = MinX; x <= MaxX; x += dx)
 			{
-				y = counter.Calculate(x);
-				if (!counter.Error & Math.Abs(y) < Math.Abs(z))
+				y = parser.Calculate(x);
+				if (!parser.Error & Math.Abs(y) < Math.Abs(z))
 					z = y;
 			}
 			// The Y span equals the X span times Height/Width, so one unit has the same pixel
 			// length on both axes.
 			MinY = z - Height * (MaxX - MinX) / Width / 2;
 			MaxY = z + Height * (MaxX - MinX) / Width / 2;
-			ChordCenterX = (MaxX + MinX) / 2;
-			ChordCenterY = (MaxY + MinY) / 2;
-			ChordStep = (MaxX - MinX) / 5;
+			GridCenterX = (MaxX + MinX) / 2;
+			GridCenterY = (MaxY + MinY) / 2;
+			GridStep = (MaxX - MinX) / 5;
 		}
 
 		public void MoveTo(int x, int y)
@@ -306,15 +306,15 @@ namespace N2
 
 		public void ShowValueAtTapPoint()
 		{
-			double x, dx;
+			double x, y;
 			// Uses Width where ToScreenX uses Width - 1, so the X found here can differ slightly
 			// from the plotted one.
 			x = MinX + TapPoint.X * (MaxX - MinX) / Width;
-			dx = counter.Calculate(x);
-			if (counter.Error)
+			y = parser.Calculate(x);
+			if (parser.Error)
 				MessageBox.Show("Can`t count value in the point!", "Error");
 			else
-				MessageBox.Show("F( " + x.ToString("F") + " ) = " + dx.ToString("F"), "Value in the point");
+				MessageBox.Show("F( " + x.ToString("F") + " ) = " + y.ToString("F"), "Value in the point");
 		}
 		
 	}

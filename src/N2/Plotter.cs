@@ -34,7 +34,7 @@ namespace N2
 		public static char DecimalSepator=System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
 		bool Redraw=false;
 		bool Syntax=false;
-		FunctionParser counterChecker;
+		FunctionParser syntaxChecker;
 		static FunctionPlotter painter = new FunctionPlotter();
 
 		bool isMax;
@@ -1305,11 +1305,11 @@ namespace N2
 		{
 			// The check runs on every keystroke; any exception from it is shown as an error mark,
 			// the same as a failed check.
-			counterChecker = new FunctionParser();
-			counterChecker.Function=textBoxFunction.Text.ToUpper();
+			syntaxChecker = new FunctionParser();
+			syntaxChecker.Function=textBoxFunction.Text.ToUpper();
 			try
 			{
-				if(counterChecker.Parse()==false)
+				if(syntaxChecker.Parse()==false)
 				{
 					labelState.Text="X";
 					labelState.ForeColor=Color.Red;
@@ -1366,16 +1366,16 @@ namespace N2
 
 		private void menuItemSaveToBitmap_Click(object sender, EventArgs e)
 		{
-			SaveFileDialog SDM=new SaveFileDialog();
-			SDM.Filter="Bitmap files|*.bmp";
-			if(SDM.ShowDialog()==DialogResult.OK)
+			SaveFileDialog saveDialog=new SaveFileDialog();
+			saveDialog.Filter="Bitmap files|*.bmp";
+			if(saveDialog.ShowDialog()==DialogResult.OK)
 			{
 				Application.DoEvents();
 				Cursor.Current=Cursors.WaitCursor;
                 
 				// The plot is saved from the panel at 16 bits per pixel using the panel's current
 				// size, so the saved image matches what is on screen.
-				N1.BitmapFile.Save(this.drawPanel,SDM.FileName,16,this.drawPanel.Width,this.drawPanel.Height);
+				N1.BitmapFile.Save(this.drawPanel,saveDialog.FileName,16,this.drawPanel.Width,this.drawPanel.Height);
 				Cursor.Current=Cursors.Default;
 			}
 		}
