@@ -116,7 +116,7 @@ namespace DrareLix
                 return 2;
             if (str.Equals(")"))
                 return 1;
-            if (str.Equals("(").Equals(true))
+            if (str.Equals("("))
                 return 0;
             return -1; 
         }
@@ -243,7 +243,7 @@ namespace DrareLix
                 PolizTypeList.Add(GetLexemType(((string )(PolizList[a]))));
                 if ((((int )(PolizTypeList[a])) == 1 | ((int )(PolizTypeList[a])) == 3))
                     stack.Push("X");
-                else if (((int )(PolizTypeList[a])) == 0 && (((string )PolizList[a]).Equals("&")) != true)
+                else if (((int )(PolizTypeList[a])) == 0 && !((string )PolizList[a]).Equals("&"))
                     if (stack.Count < 2)
                         return false;
                     else
@@ -266,7 +266,7 @@ namespace DrareLix
                 //Вычисление польской записи
                 while (stack.Count > 0)
                     stack.Pop();
-                Error = (false);
+                Error = false;
                 for (int a = 0; a <= PolizList.Count - 1; a++)
                 {
                     string str = ((string )PolizList[a]);
@@ -277,134 +277,111 @@ namespace DrareLix
                     else if (str.Equals("SIN"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Sin(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Sin(b));
                     }
                     else if (str.Equals("COS"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Cos(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Cos(b));
                     }
                     else if (str.Equals("TG"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Tan(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Tan(b));
                     }
                     else if (str.Equals("CTG")) {
                         double b = ((double )stack.Pop());
-                        double c = 1 / System.Math.Tan(b);
-                        stack.Push(c);
+                        stack.Push(1 / System.Math.Tan(b));
                     }
                     else if (str.Equals("ARCSIN")) {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Asin(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Asin(b));
                     }
                     else if (str.Equals("ARCCOS")) {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Acos(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Acos(b));
                     }
                     else if (str.Equals("ARCTG"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Atan(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Atan(b));
                     }
                     else if (str.Equals("ARCCTG"))
                     {
                         double b = ((double )stack.Pop());
                         // Arc-cotangent is computed as pi/2 minus atan, which gives values in (0,
                         // pi).
-                        double c = System.Math.PI / 2 - System.Math.Atan(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.PI / 2 - System.Math.Atan(b));
                     }
                     else if (str.Equals("SH"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = (System.Math.Exp(b) - System.Math.Exp(-b)) / 2;
-                        stack.Push(c);
+                        stack.Push((System.Math.Exp(b) - System.Math.Exp(-b)) / 2);
                     }
                     else if (str.Equals("CH"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = (System.Math.Exp(b) + System.Math.Exp(-b)) / 2;
-                        stack.Push(c);
+                        stack.Push((System.Math.Exp(b) + System.Math.Exp(-b)) / 2);
                     }
                     else if (str.Equals("TH"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = (System.Math.Exp(b) - System.Math.Exp(-b)) / (System.Math.Exp(b) + System.Math.Exp(-b));
-                        stack.Push(c);
+                        stack.Push((System.Math.Exp(b) - System.Math.Exp(-b)) / (System.Math.Exp(b) + System.Math.Exp(-b)));
                     }
                     else if (str.Equals("LN"))
                     {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Log(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Log(b));
                     }
                     else if (str.Equals("LG")) {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Log10(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Log10(b));
                     }
                     else if (str.Equals("EXP")) {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Exp(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Exp(b));
                     }
                     else if (str.Equals("SQR")) {
                         double b = ((double )stack.Pop());
-                        double c = b * b;
-                        stack.Push(c);
+                        stack.Push(b * b);
                     }
                     else if (str.Equals("SQRT")) {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Sqrt(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Sqrt(b));
                     }
                     else if (str.Equals("ABS")) {
                         double b = ((double )stack.Pop());
-                        double c = System.Math.Abs(b);
-                        stack.Push(c);
+                        stack.Push(System.Math.Abs(b));
                     }
                     else if (str.Equals("^")) {
                         // The right operand is popped first: for 2^3 b is 3, c is 2.
                         double b = ((double )stack.Pop());
                         double c = ((double )stack.Pop());
-                        double d = System.Math.Pow(c, b);
-                        stack.Push(d);
+                        stack.Push(System.Math.Pow(c, b));
                     }
                     else if (str.Equals("*")) {
                         double b = ((double )stack.Pop());
                         double c = ((double )stack.Pop());
-                        double d = c * b;
-                        stack.Push(d);
+                        stack.Push(c * b);
                     }
                     else if (str.Equals("/")) {
                         double b = ((double )stack.Pop());
                         double c = ((double )stack.Pop());
-                        double d = c / b;
-                        stack.Push(d);
+                        stack.Push(c / b);
                     }
                     else if (str.Equals("+")) {
                         double b = ((double )stack.Pop());
                         double c = ((double )stack.Pop());
-                        double d = c + b;
-                        stack.Push(d);
+                        stack.Push(c + b);
                     }
                     else if (str.Equals("-")) {
                         double b = ((double )stack.Pop());
                         double c = ((double )stack.Pop());
-                        double d = c - b;
-                        stack.Push(d);
+                        stack.Push(c - b);
                     }
                     else if (str.Equals("&")) {
                         double b = ((double )stack.Pop());
-                        double d = -b;
-                        stack.Push(d);
+                        stack.Push(-b);
                     }
                 }
                 if (stack.Count == 1) {
